@@ -2,7 +2,6 @@ using Common;
 using Common.Model;
 using System;
 using System.Data;
-using SmUtils;
 
 namespace DataAccess {
 public class DODB {

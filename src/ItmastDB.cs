@@ -1,10 +1,8 @@
 using System;
 using System.Data;
 using System.Data.Common;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using Common;
 using Common.Model;
-using System.Data.OracleClient;
 
 namespace DataAccess
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using Common;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace DataAccess
 {

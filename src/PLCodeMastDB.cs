@@ -1,8 +1,5 @@
 using System;
 using System.Data;
-using System.Data.OracleClient;
-using Microsoft.Practices.EnterpriseLibrary.Data;
-using SmUtils;
 using Common;
 
 namespace DataAccess

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using Common;
+using Common.Model;
 
 namespace DataAccess
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.Common;
 using Common;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace DataAccess
 {

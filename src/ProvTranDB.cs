@@ -1,5 +1,4 @@
 using System.Data;
-using System.Data.OracleClient;
 using Common;
 using Common.Model;
 

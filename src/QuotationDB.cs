@@ -1,8 +1,8 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using Common;
+using Common.Model;
 
 namespace DataAccess
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Data;
 using System.Data.Common;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using Common;
-using SmUtils;
 
 namespace DataAccess
 {

@@ -1,0 +1,14 @@
+using System;
+using System.Data;
+
+namespace Common
+{
+	public class ItBatchDS : DataSet
+	{
+		public ItBatchDS()
+		{
+			DataSetName = "ItBatchDS";
+			DataSetTables.addLogMast(this);
+		}
+	}
+}

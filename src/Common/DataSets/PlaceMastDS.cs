@@ -1,0 +1,14 @@
+using System;
+using System.Data;
+
+namespace Common
+{
+	public class PlaceMastDS : DataSet
+	{
+		public PlaceMastDS()
+		{
+			DataSetName = "PlaceMastDS";
+			DataSetTables.addLogMast(this);
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Data;
+
+namespace Common
+{
+	public class TradeDS : DataSet
+	{
+		public TradeDS()
+		{
+			DataSetName = "TradeDS";
+			DataSetTables.addLogMast(this);
+		}
+	}
+}
