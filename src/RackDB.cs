@@ -38,6 +38,10 @@ namespace DataAccess
 			try
 			{
 				DataBase dataBase=new DataBase();
+				if(entry == EntryEnum.New)
+				{
+					replanceTranNo(ds);
+				}
 				dataBase.prepareDsForUpdation(ds,"Rack",entry);
 				using (IDbConnection dbConn=dataBase.GetConnection())
 				{					

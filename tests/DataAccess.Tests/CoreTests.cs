@@ -49,6 +49,7 @@ namespace DataAccess.Tests
 			RackDS loaded = new RackDS();
 			rackDB.fillByID(loaded, "J03A");
 			Assert.Equal("Shelf J03", loaded.Tables["Rack"].Rows[0]["Name"]);
+			Assert.NotEqual(DBNull.Value, loaded.Tables["Rack"].Rows[0]["TNO"]);
 			Assert.Equal("M1", rackDB.getentityproperty("J03A").Tables[0].Rows[0]["MId"]);
 			Assert.Equal(0, rackDB.getentityproperty("J03B").Tables[0].Rows.Count);
 			Assert.Equal("J03A", rackDB.getRackIDByRackName("Shelf J03"));
