@@ -437,7 +437,7 @@ namespace DataAccess
         public  DataSet getMultiUnit(string itMastID)
         {
             DataBase dataBase = new DataBase();
-            string sqlString = "SELECT ItUnit.UnitId, Unit.UnitName ,ItMast.HasMultiUnit  FROM ItMast  " + Settings.dbNoLockString + "  INNER JOIN ItUnit  " + Settings.dbNoLockString + "  ON ItMast.ItMastID = ItUnit.ItMastId INNER JOIN  Unit  " + Settings.dbNoLockString + "  ON ItMast.UnitId = Unit.UnitId WHERE ItMast.R = 0 AND ItMast.T = 0 AND ItUnit.R = 0  AND ItUnit.T = 0 AND Unit.R = 0 AND Unit.T = 0 AND ItMast.ItMastID = '" + escapeSql(itMastID) + "'";
+            string sqlString = "SELECT ItUnit.UnitId, Unit.UnitName ,ItMast.HasMultiUnit  FROM ItMast  " + Settings.dbNoLockString + "  INNER JOIN ItUnit  " + Settings.dbNoLockString + "  ON ItMast.ItMastID = ItUnit.ItMastId INNER JOIN  Unit  " + Settings.dbNoLockString + "  ON ItUnit.UnitId = Unit.UnitId WHERE ItMast.R = 0 AND ItMast.T = 0 AND ItUnit.R = 0  AND ItUnit.T = 0 AND Unit.R = 0 AND Unit.T = 0 AND ItMast.ItMastID = '" + escapeSql(itMastID) + "'";
             DataSet ds;
             using (IDbConnection dbConn = dataBase.GetConnection())
             {

@@ -39,6 +39,10 @@ namespace DataAccess
 			try
 			{
 				DataBase db = new DataBase();
+				if(entry == EntryEnum.New)
+				{
+					replanceTranNo(ds);
+				}
 				db.prepareDsForUpdation(ds,"LocKind",entry);
 				using(IDbConnection conn = db.GetConnection())
 				{

@@ -8,6 +8,7 @@ namespace Common
 		public ItBatchDS()
 		{
 			DataSetName = "ItBatchDS";
+			DataSetTables.add(this, "ItSub", "ItSubId, ItMastId, BatchNo, ExpDt:d, ManufactDt:d, T:i, R:i, TNO, EDT:d");
 			DataSetTables.addLogMast(this);
 		}
 	}

@@ -8,6 +8,7 @@ namespace Common
 		public KindDS()
 		{
 			DataSetName = "KindDS";
+			DataSetTables.add(this, "LocKind", "LocKindId, Name, MId, T:i, R:i, TNO, EDT:d");
 			DataSetTables.addLogMast(this);
 		}
 	}
