@@ -55,7 +55,7 @@ public class DODB {
         if (row["NoEntryType"].ToString() == "0") {
             string noMastId = row["NoMastId"].ToString();
             string pLocId = row["LocId"].ToString();
-            string sLocId = row["LocId"].ToString();
+            string sLocId = row["SecId"].ToString();
             DateTime dt = DateTime.Parse(row["dt"].ToString());
             NomastDB nomastDb = new NomastDB();
             Number no = nomastDb.newBillNo(noMastId, pLocId, sLocId, pLocBrPostFix, sLocBrPostFix, dt, tran, dataBase);

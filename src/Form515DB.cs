@@ -37,6 +37,10 @@ namespace DataAccess
 			try
 			{
 				DataBase db = new DataBase();
+				if(entry==EntryEnum.New)
+				{
+					replanceTranNo(ds);
+				}
 				db.prepareDsForUpdation(ds,"Form515",entry);
 
 				using(IDbConnection conn = db.GetConnection())

@@ -50,6 +50,7 @@ namespace DataAccess
             try
             {
                 DataBase dataBase = new DataBase();
+                if (entry == EntryEnum.New) replanceTranNo(ds);
                 dataBase.prepareDsForUpdation(ds, "RateMast", entry);
 
                 using (IDbConnection conn = dataBase.GetConnection())
@@ -226,7 +227,7 @@ namespace DataAccess
             DataBase dataBase = new DataBase();
             string strSql;
             DataSet ds;
-            strSql = "SELECT ItMastUnit.ItMastID,ItMastUnit.ItName, ItMastUnit.CitCode,ItMastUnit.ItParentId,ItMast.Unit.ItGrpName, " +
+            strSql = "SELECT ItMastUnit.ItMastID,ItMastUnit.ItName, ItMastUnit.CitCode,ItMastUnit.ItParentId,ItMastUnit.ItGrpName, " +
                             "ItMastUnit.UnitId,ItMastUnit.UnitName,ItMastUnit.pipeProductId,ItMastUnit.pipeDimId,ItMastUnit.pipeSizeId,ItMastUnit.pipeGaugeId,ItMastUnit.MakeMastId,itsub.ItSubid,itsub.batchno, " +
                             "ItMastUnit.ProductName,ItMastUnit.DimName,ItMastUnit.sizeName,ItMastUnit.Gaugename,ItMastUnit.makename,LatestRdt.pricelistid,LatestRdt.dt," +
                             "isnull(LatestRdt.rate,0.000) as rate,0.000 as NewRate,LatestRdt.OldRatePer " +

@@ -21,6 +21,7 @@ namespace DataAccess
 			DataBase dataBase = new DataBase();
 			try
 			{
+				if (entry == EntryEnum.New) {replanceTranNo(ds);}
 				dataBase.prepareDsForUpdation(ds,"Quotmast",entry);
 				using(IDbConnection conn=dataBase.GetConnection())
 				
