@@ -298,6 +298,9 @@ namespace DataAccess
 
 		private static string keyCondition(DataColumn[] key, DataRow row, DataRowVersion version, List<object> values)
 		{
+			// A plain DataSet filled by a query has no primary key: its table's own id column is the key.
+			if (key.Length == 0 && row.Table.Columns.Contains(row.Table.TableName + "Id"))
+				key = new DataColumn[] { row.Table.Columns[row.Table.TableName + "Id"] };
 			if (key.Length == 0)
 				throw new InvalidOperationException("Table " + row.Table.TableName + " has no primary key");
 			string condi = string.Empty;

@@ -48,7 +48,7 @@ namespace DataAccess
         {
             string fmtTranNo = string.Empty;
             fmtTranNo = TranDB.getTranNo();
-            DataRow row = ds.Tables["GQRptMast"].Rows[0];
+            DataRow row = ds.Tables["MetaTable"].Rows[0];
             row["tno"] = fmtTranNo;
         }
 
@@ -58,7 +58,7 @@ namespace DataAccess
             using (IDbConnection conn = dataBase.GetConnection())
             {
                 dataBase.FillDataset(conn, CommandType.Text, "Select * from MetaTable Where R=0 and T=0 and MetaTableID='" + escapeQuote(metaTableID) + "'", ds, new string[] { "MetaTable" });
-                dataBase.FillDataset(conn, CommandType.Text, "Select * from MetaField Where R=0 and T=0 and MataTableID='" + escapeQuote(metaTableID) + "'", ds, new string[] { "MetaField" });
+                dataBase.FillDataset(conn, CommandType.Text, "Select * from MetaField Where R=0 and T=0 and MetaTableID='" + escapeQuote(metaTableID) + "'", ds, new string[] { "MetaField" });
                 return ds;
             }
 

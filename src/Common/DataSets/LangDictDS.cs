@@ -8,6 +8,7 @@ namespace Common
 		public LangDictDS()
 		{
 			DataSetName = "LangDictDS";
+			DataSetTables.add(this, "LangDict", "LangDictId, EngWord, LangWord, Lang, T:i, R:i, TNO, EDT:d");
 			DataSetTables.addLogMast(this);
 		}
 	}

@@ -8,6 +8,7 @@ namespace Common
 		public PlaceMastDS()
 		{
 			DataSetName = "PlaceMastDS";
+			DataSetTables.add(this, "PlaceMast", "PlaceMastId, PlaceName, PlaceParentId, LocId, T:i, R:i, TNO, EDT:d");
 			DataSetTables.addLogMast(this);
 		}
 	}
