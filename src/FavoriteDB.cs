@@ -64,6 +64,11 @@ namespace DataAccess
 				DataBase dataBase=new DataBase();
 
 
+				if (entry == EntryEnum.New)
+				{
+					replanceTranNo(favoriteDS);
+				}
+
 				//Convert Blank String to DbNull
                 dataBase.prepareDsForUpdation(favoriteDS, "Favorite", entry);
 

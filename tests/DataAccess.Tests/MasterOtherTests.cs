@@ -171,6 +171,7 @@ namespace DataAccess.Tests
 
 			ds = favoriteDB.fillByID(new DataSet(), "J18U");
 			Assert.Equal("J18F2,J18F1,J18F3", col(ds, "FavoriteId", ""));
+			Assert.NotEqual(DBNull.Value, ds.Tables["Favorite"].Rows[0]["TNO"]);
 			ds.Tables["Favorite"].Rows[0]["PrintOrder"] = 9;
 			Assert.True(favoriteDB.post(ds, EntryEnum.Modify));
 			Assert.Equal("J18F1,J18F3,J18F2", col(favoriteDB.fillByID(new DataSet(), "J18U"), "FavoriteId", ""));
