@@ -10,11 +10,9 @@ if ! ls /usr/lib/postgresql/*/bin/postgres >/dev/null 2>&1; then
 fi
 cluster=$(pg_lsclusters -h | head -n 1)
 set -- $cluster
-pg_ctlcluster "$1" "$2" start 2>/dev/null || true
+pg_ctlcluster "$1" "$2" start >/dev/null 2>&1 || true
 psql_su() { su postgres -c "psql -v ON_ERROR_STOP=1 -q $*"; }
 psql_su "-c \"DO \\\$\\\$BEGIN IF NOT EXISTS (SELECT FROM pg_roles WHERE rolname = 'dal') THEN CREATE ROLE dal LOGIN PASSWORD 'dal'; END IF; END\\\$\\\$\""
 psql_su "-c 'DROP DATABASE IF EXISTS $DB WITH (FORCE)'" 
 psql_su "-c 'CREATE DATABASE $DB OWNER dal'"
-for f in schema.sql parts/*.sql; do
-  if [ -f "$f" ]; then PGPASSWORD=dal psql -v ON_ERROR_STOP=1 -q -h localhost -U dal -d $DB -f "$f"; fi
-done
+PGPASSWORD=dal psql -v ON_ERROR_STOP=1 -q -h localhost -U dal -d $DB -f schema.sql
