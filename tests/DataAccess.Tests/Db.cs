@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Data.Common;
 using Npgsql;
 using SqlServerStandIn;
@@ -43,6 +44,26 @@ namespace DataAccess.Tests
 				cmd.CommandText = "INSERT INTO " + table + " (" + cols + ") VALUES (" + pars + ")";
 				cmd.ExecuteNonQuery();
 			}
+		}
+
+		/// <summary>
+		/// The values of one column of a query's first table, in its order.
+		/// </summary>
+		public static object[] col(DataSet ds, string column)
+		{
+			return col(ds.Tables[0], column);
+		}
+
+		/// <summary>
+		/// The values of one column of a table, in the order given (its own order when none is).
+		/// </summary>
+		public static object[] col(DataTable table, string column, string sort = "")
+		{
+			DataRow[] rows = table.Select("", sort);
+			object[] values = new object[rows.Length];
+			for (int i = 0; i < values.Length; i++)
+				values[i] = rows[i][column];
+			return values;
 		}
 
 		/// <summary>

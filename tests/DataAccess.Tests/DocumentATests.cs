@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using Common;
 using Xunit;
+using static DataAccess.Tests.Db;
 
 namespace DataAccess.Tests
 {
@@ -30,15 +31,6 @@ namespace DataAccess.Tests
 		static void det(DataSet ds, string table, string mastId, string id, int slNo, string item, string sub)
 		{
 			ds.Tables[table].Rows.Add(id, mastId, slNo, item, sub, "DA-U", "DA-H", "DA-C", 5m, 2m, 10m, 0m, 0m, 5m, 0.5m, 0, 0);
-		}
-
-		static object[] col(DataSet ds, string column)
-		{
-			DataTable t = ds.Tables[0];
-			object[] values = new object[t.Rows.Count];
-			for (int i = 0; i < values.Length; i++)
-				values[i] = t.Rows[i][column];
-			return values;
 		}
 
 		static DODS newDO(string id, string noMastId, int entryType, string secId, string pfix, string vcNo, string sfix)

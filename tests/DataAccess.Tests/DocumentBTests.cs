@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using Common;
 using Xunit;
+using static DataAccess.Tests.Db;
 
 namespace DataAccess.Tests
 {
@@ -398,15 +399,6 @@ namespace DataAccess.Tests
 				Assert.True(post(tran, db));
 				if (commit) tran.Commit(); else tran.Rollback();
 			}
-		}
-
-		private static object[] col(DataTable table, string column, string sort = "")
-		{
-			DataRow[] rows = table.Select("", sort);
-			object[] values = new object[rows.Length];
-			for (int i = 0; i < values.Length; i++)
-				values[i] = rows[i][column];
-			return values;
 		}
 
 		private static object one(DataSet ds, string column)

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Linq;
 using Xunit;
+using static DataAccess.Tests.Db;
 
 namespace DataAccess.Tests
 {
@@ -16,11 +17,6 @@ namespace DataAccess.Tests
 		private static DataRow[] rows(DataSet ds)
 		{
 			return ds.Tables[0].Rows.Cast<DataRow>().ToArray();
-		}
-
-		private static object[] col(DataSet ds, string name)
-		{
-			return rows(ds).Select(r => r[name]).ToArray();
 		}
 
 		// A goods-note lot p+"R"+n of item p+"I" in location L1: goods in on day 1, billed out on day 3.

@@ -10,8 +10,8 @@ namespace Common
 			DataSetName = "ProvTrDS";
 			DataSetTables.add(this, "ProvTrMast", "ProvTrMastId, VcTypeId, FromDt:d, ToDt:d, LocId, SecId, MId, T:i, R:i, TNO, EDT:d");
 			DataSetTables.add(this, "ProvTrDet", "ProvTrDetId, ProvTrMastId, SlNo:i, BalsheetAcMastId, BalsheetAcSubId, IncomeExpAcMastId, IncomeExpAcSubId, Amount:n, T:i, R:i");
-			DataSetTables.add(this, "BillMast", "BillMastId, NoMastId, NoEntryType:i, LocId, SecId, Dt:d, BillNo, Pfix, VcNo, Sfix, RefNo, VcTypeId, VcTypeSubId, AcMastId, AcSubId, TotDr:n, TotCr:n, MId, T:i, R:i, TNO, EDT:d");
-			DataSetTables.add(this, "Narration", "NarrationId, BillMastId, Narration, T:i, R:i");
+			DataSetTables.add(this, "BillMast", DataSetTables.BillMast);
+			DataSetTables.add(this, "Narration", DataSetTables.Narration);
 			DataSetTables.addLogMast(this);
 		}
 	}
