@@ -227,8 +227,6 @@ namespace DataAccess
 		/// </summary>
 		public void UpdateDataset(DataSet ds, EntryEnum entry, IDbTransaction tran, string table, string idField)
 		{
-			if (!ds.ExtendedProperties.Contains("PrepareDSForUpdation"))
-				prepareDsForUpdation(ds, table, entry);
 			List<DataTable> tables = new List<DataTable>();
 			tables.Add(ds.Tables[table]);
 			foreach (DataTable dt in ds.Tables)
@@ -236,12 +234,7 @@ namespace DataAccess
 				if (!tables.Contains(dt))
 					tables.Add(dt);
 			}
-			for (int i = tables.Count - 1; i >= 0; i--)
-				write(tables[i], tran, DataRowState.Deleted);
-			foreach (DataTable dt in tables)
-				write(dt, tran, DataRowState.Added | DataRowState.Modified);
-			foreach (DataTable dt in tables)
-				dt.AcceptChanges();
+			update(ds, entry, tran, tables);
 		}
 
 		/// <summary>
@@ -249,11 +242,19 @@ namespace DataAccess
 		/// </summary>
 		public void UpdateDataset(DataSet ds, EntryEnum entry, IDbTransaction tran, DataTable table)
 		{
+			update(ds, entry, tran, new List<DataTable>(new DataTable[] { table }));
+		}
+
+		private void update(DataSet ds, EntryEnum entry, IDbTransaction tran, List<DataTable> tables)
+		{
 			if (!ds.ExtendedProperties.Contains("PrepareDSForUpdation"))
-				prepareDsForUpdation(ds, table.TableName, entry);
-			write(table, tran, DataRowState.Deleted);
-			write(table, tran, DataRowState.Added | DataRowState.Modified);
-			table.AcceptChanges();
+				prepareDsForUpdation(ds, tables[0].TableName, entry);
+			for (int i = tables.Count - 1; i >= 0; i--)
+				write(tables[i], tran, DataRowState.Deleted);
+			foreach (DataTable dt in tables)
+				write(dt, tran, DataRowState.Added | DataRowState.Modified);
+			foreach (DataTable dt in tables)
+				dt.AcceptChanges();
 		}
 
 		private void write(DataTable table, IDbTransaction tran, DataRowState states)

@@ -22,7 +22,6 @@ namespace SqlServerStandIn
         private StandInTransaction transaction;
 
         public StandInCommand() { }
-        public StandInCommand(string commandText, StandInConnection connection) { CommandText = commandText; Connection = connection; }
 
         public NpgsqlCommand Inner { get { return inner; } }
         public override string CommandText { get { return text; } set { text = value ?? string.Empty; } }

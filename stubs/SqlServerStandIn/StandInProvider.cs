@@ -35,7 +35,6 @@ END $$";
         private readonly NpgsqlConnection inner;
 
         public StandInConnection() { inner = new NpgsqlConnection(); }
-        public StandInConnection(string connectionString) { inner = new NpgsqlConnection(connectionString); }
 
         public NpgsqlConnection Inner { get { return inner; } }
         public override string ConnectionString { get { return inner.ConnectionString; } set { inner.ConnectionString = value; } }
@@ -104,8 +103,6 @@ END $$";
     public sealed class StandInDataAdapter : DbDataAdapter
     {
         public StandInDataAdapter() { }
-        public StandInDataAdapter(StandInCommand selectCommand) { SelectCommand = selectCommand; }
-        public StandInDataAdapter(string selectCommandText, StandInConnection connection) : this(new StandInCommand(selectCommandText, connection)) { }
 
         public new StandInCommand SelectCommand
         {
