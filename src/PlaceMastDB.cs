@@ -120,7 +120,7 @@ namespace DataAccess
 
 			strCmd = "SELECT PlaceMastId, PlaceName FROM Placemast " + Settings.dbNoLockString + 
 				" WHERE Placemast.PlaceParentId = '" + sqlEscape(myPlaceMastRow["PlaceParentId"].ToString()) + "' " + 
-				" AND Placemast.PlaceName ='" + Utility.CleanString(myPlaceMastRow["PlaceName"].ToString()) + "' AND R = 0"; 
+				" AND Placemast.PlaceName ='" + sqlEscape(Utility.CleanString(myPlaceMastRow["PlaceName"].ToString())) + "' AND R = 0"; 
 
 			placemastID = (string) dataBase.ExecuteScalar(tran, CommandType.Text, strCmd);
 

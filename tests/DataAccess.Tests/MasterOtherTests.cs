@@ -116,6 +116,8 @@ namespace DataAccess.Tests
 			Assert.Equal("J16P", placeDB.getByID("J16A"));
 			Assert.Equal("J16 City", placeDB.getPlaceNameById("J16A"));
 			Assert.Equal("J16 City", Db.scalar("SELECT LogDesc FROM LogMast WHERE FactId = 'J16A' AND Entry = 'Modify'"));
+			Assert.True(placeDB.post(place("J16B", "St. Mary's Colony", "J16P"), EntryEnum.New));
+			Assert.Equal("J16B", placeDB.getIdByName("St. Mary's Colony", "J16P"));
 		}
 
 		[Fact]
