@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Data.Common;
 using Npgsql;
 using SqlServerStandIn;
@@ -64,6 +65,15 @@ namespace DataAccess.Tests
 			for (int i = 0; i < values.Length; i++)
 				values[i] = rows[i][column];
 			return values;
+		}
+
+		/// <summary>
+		/// The values of col (default idCol) in the rows whose idCol starts with prefix, in row order or sorted.
+		/// </summary>
+		public static string mine(DataSet ds, string idCol, string prefix, string col = null, bool sort = false)
+		{
+			var vals = ds.Tables[0].Rows.Cast<DataRow>().Where(r => r[idCol].ToString().StartsWith(prefix)).Select(r => r[col ?? idCol].ToString());
+			return string.Join(",", sort ? vals.OrderBy(v => v, StringComparer.Ordinal) : vals);
 		}
 
 		/// <summary>

@@ -4,21 +4,13 @@ using System.Linq;
 using Common;
 using Common.Model;
 using Xunit;
+using static DataAccess.Tests.Db;
 
 namespace DataAccess.Tests
 {
 	[Collection("db")]
 	public class MasterItemTests
 	{
-		/// <summary>
-		/// The values of col (default idCol) in the rows whose idCol starts with prefix, in row order or sorted.
-		/// </summary>
-		private static string mine(DataSet ds, string idCol, string prefix, string col = null, bool sort = false)
-		{
-			var vals = ds.Tables[0].Rows.Cast<DataRow>().Where(r => r[idCol].ToString().StartsWith(prefix)).Select(r => r[col ?? idCol].ToString());
-			return string.Join(",", sort ? vals.OrderBy(v => v, StringComparer.Ordinal) : vals);
-		}
-
 		private static void item(string id, string name, string code, params object[] more)
 		{
 			Db.insert("ItMast", new object[] { "ItMastId", id, "ItName", name, "CitCode", code, "Type", 2 }.Concat(more).ToArray());

@@ -1,29 +1,15 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using Common;
 using Npgsql;
 using Xunit;
+using static DataAccess.Tests.Db;
 
 namespace DataAccess.Tests
 {
 	[Collection("db")]
 	public class MasterOtherTests
 	{
-		/// <summary>
-		/// The values of one column, in order (or sorted by sort), of the rows whose column starts with prefix.
-		/// </summary>
-		private static string col(DataSet ds, string column, string prefix, string sort = "")
-		{
-			List<string> list = new List<string>();
-			foreach (DataRow row in ds.Tables[0].Select("", sort))
-			{
-				if (row[column].ToString().StartsWith(prefix))
-					list.Add(row[column].ToString());
-			}
-			return string.Join(",", list);
-		}
-
 		private static LangDictDS word(string id, string engWord, string langWord)
 		{
 			LangDictDS ds = new LangDictDS();
@@ -74,11 +60,11 @@ namespace DataAccess.Tests
 
 			Assert.Equal("J14 Mr", plCodeDB.getentityproperty("J14A").Tables[0].Rows[0]["PLCodeName"]);
 			Assert.Equal("J14 Dr", plCodeDB.getPlCodeNameByID("J14B"));
-			Assert.Equal("J14G", col(plCodeDB.getPlParentListByPlEntityID("J14E"), "PLCodeMastId", ""));
-			Assert.Equal("J14G", col(plCodeDB.getPLEntityList("PLEntityId = 'J14E'"), "PLCodeMastId", ""));
-			Assert.Equal("J14B,J14A", col(plCodeDB.getPLCodeMastListByCondi("PLParentId = 'J14G'"), "PLCodeMastId", ""));
+			Assert.Equal("J14G", mine(plCodeDB.getPlParentListByPlEntityID("J14E"), "PLCodeMastId", ""));
+			Assert.Equal("J14G", mine(plCodeDB.getPLEntityList("PLEntityId = 'J14E'"), "PLCodeMastId", ""));
+			Assert.Equal("J14B,J14A", mine(plCodeDB.getPLCodeMastListByCondi("PLParentId = 'J14G'"), "PLCodeMastId", ""));
 			Assert.Equal("Shri", plCodeDB.getNameKByCondi("PLCodeMastId = 'J14A'"));
-			Assert.Equal("DR,MR", col(plCodeDB.getSaluteByPLGrpCode("PLParentId = 'J14G'"), "StrCode", ""));
+			Assert.Equal("DR,MR", mine(plCodeDB.getSaluteByPLGrpCode("PLParentId = 'J14G'"), "StrCode", ""));
 		}
 
 		[Fact]
@@ -131,13 +117,13 @@ namespace DataAccess.Tests
 			Db.insert("PlaceMast", "PlaceMastId", "J17V3", "PlaceName", "J17 Gone", "PlaceParentId", "J17T", "R", 1);
 			PlaceMastDB placeDB = new PlaceMastDB();
 
-			Assert.Equal("J17V1,J17V2", col(placeDB.getVillageList(), "villageId", "J17"));
-			Assert.Equal("J17V1,J17V2", col(placeDB.getVillageTqDistList(), "villageId", "J17", "villageId"));
-			Assert.Equal("J17V1", col(placeDB.getVillageListByName("J17 A"), "villageId", ""));
-			Assert.Equal("J17V2", col(placeDB.getVillageListByLocId("J17L"), "villageId", ""));
-			Assert.Equal("J17V2", col(placeDB.getByVillageName("J17 Kalady"), "villageId", ""));
-			Assert.Equal("J17V1,J17V2", col(placeDB.getVillageListByTalukID("J17T"), "villageId", ""));
-			Assert.Equal("J17V1", col(placeDB.getVillageListByID("J17V1"), "villageId", ""));
+			Assert.Equal("J17V1,J17V2", mine(placeDB.getVillageList(), "villageId", "J17"));
+			Assert.Equal("J17V1,J17V2", mine(placeDB.getVillageTqDistList(), "villageId", "J17", null, true));
+			Assert.Equal("J17V1", mine(placeDB.getVillageListByName("J17 A"), "villageId", ""));
+			Assert.Equal("J17V2", mine(placeDB.getVillageListByLocId("J17L"), "villageId", ""));
+			Assert.Equal("J17V2", mine(placeDB.getByVillageName("J17 Kalady"), "villageId", ""));
+			Assert.Equal("J17V1,J17V2", mine(placeDB.getVillageListByTalukID("J17T"), "villageId", ""));
+			Assert.Equal("J17V1", mine(placeDB.getVillageListByID("J17V1"), "villageId", ""));
 			DataRow village = placeDB.getVillageListByCondi("villageId = 'J17V2'").Tables[0].Rows[0];
 			Assert.Equal("J17T J17D J17S J17C J17T name J17D name J17S name J17C name", string.Join(" ", village["talukid"], village["DistrictId"],
 				village["StateId"], village["CountryId"], village["talukname"], village["districtname"], village["statename"], village["countryname"]));
@@ -145,17 +131,17 @@ namespace DataAccess.Tests
 			Assert.Equal("J17T", placeDB.getTalukIDByPlaceMastID("J17V1"));
 			Assert.Equal("J17D", placeDB.getDistictIDByPlaceMastID("J17V1"));
 
-			Assert.Equal("J17C", col(placeDB.getCountryList(), "countryid", "J17"));
-			Assert.Equal("J17S", col(placeDB.getStateList(), "StateId", "J17"));
-			Assert.Equal("J17S", col(placeDB.getStateListByCountryID("J17C"), "StateId", ""));
-			Assert.Equal("J17S", col(placeDB.getStateListByID("J17S"), "StateId", ""));
-			Assert.Equal("J17D", col(placeDB.getDistrictList(), "DistrictId", "J17"));
-			Assert.Equal("J17D", col(placeDB.getDistrictListByStateID("J17S"), "DistrictId", ""));
-			Assert.Equal("J17D", col(placeDB.getDistrictListByID("J17D"), "DistrictId", ""));
-			Assert.Equal("J17T", col(placeDB.getTalukList(), "talukid", "J17"));
-			Assert.Equal("J17T", col(placeDB.getTalukListByName("J17T"), "talukid", ""));
-			Assert.Equal("J17T", col(placeDB.getTalukListByDistrictID("J17D"), "talukid", ""));
-			Assert.Equal("J17T", col(placeDB.getTalukListByID("J17T"), "talukid", ""));
+			Assert.Equal("J17C", mine(placeDB.getCountryList(), "countryid", "J17"));
+			Assert.Equal("J17S", mine(placeDB.getStateList(), "StateId", "J17"));
+			Assert.Equal("J17S", mine(placeDB.getStateListByCountryID("J17C"), "StateId", ""));
+			Assert.Equal("J17S", mine(placeDB.getStateListByID("J17S"), "StateId", ""));
+			Assert.Equal("J17D", mine(placeDB.getDistrictList(), "DistrictId", "J17"));
+			Assert.Equal("J17D", mine(placeDB.getDistrictListByStateID("J17S"), "DistrictId", ""));
+			Assert.Equal("J17D", mine(placeDB.getDistrictListByID("J17D"), "DistrictId", ""));
+			Assert.Equal("J17T", mine(placeDB.getTalukList(), "talukid", "J17"));
+			Assert.Equal("J17T", mine(placeDB.getTalukListByName("J17T"), "talukid", ""));
+			Assert.Equal("J17T", mine(placeDB.getTalukListByDistrictID("J17D"), "talukid", ""));
+			Assert.Equal("J17T", mine(placeDB.getTalukListByID("J17T"), "talukid", ""));
 		}
 
 		[Fact]
@@ -172,12 +158,12 @@ namespace DataAccess.Tests
 			Assert.True(favoriteDB.post(ds, EntryEnum.New));
 
 			ds = favoriteDB.fillByID(new DataSet(), "J18U");
-			Assert.Equal("J18F2,J18F1,J18F3", col(ds, "FavoriteId", ""));
+			Assert.Equal("J18F2,J18F1,J18F3", mine(ds, "FavoriteId", ""));
 			Assert.NotEqual(DBNull.Value, ds.Tables["Favorite"].Rows[0]["TNO"]);
 			ds.Tables["Favorite"].Rows[0]["PrintOrder"] = 9;
 			Assert.True(favoriteDB.post(ds, EntryEnum.Modify));
-			Assert.Equal("J18F1,J18F3,J18F2", col(favoriteDB.fillByID(new DataSet(), "J18U"), "FavoriteId", ""));
-			Assert.Equal("J18F1,J18F3", col(favoriteDB.getFavoriteByappUserID("J18U", "J18SW"), "FavoriteId", ""));
+			Assert.Equal("J18F1,J18F3,J18F2", mine(favoriteDB.fillByID(new DataSet(), "J18U"), "FavoriteId", ""));
+			Assert.Equal("J18F1,J18F3", mine(favoriteDB.getFavoriteByappUserID("J18U", "J18SW"), "FavoriteId", ""));
 			Assert.Equal("J18F2", favoriteDB.getByMenuItemId("J18M2"));
 			Assert.Equal("J18F1", favoriteDB.getFavoriteMenuIsExist("J18M1", "J18U"));
 			Assert.Equal(string.Empty, favoriteDB.getFavoriteMenuIsExist("J18M1", "J18X"));
@@ -202,8 +188,8 @@ namespace DataAccess.Tests
 
 			ds = (MetaTableDS)metaDB.fillByCondi(new MetaTableDS(), "MetaTableId = 'J19A'");
 			Assert.Equal(new int[] { 1, 2 }, new int[] { ds.Tables["MetaTable"].Rows.Count, ds.Tables["MetaField"].Rows.Count });
-			Assert.Equal("J19A", col(metaDB.getMetaTableList(), "MetaTableID", "J19"));
-			Assert.Equal("J19B", col(metaDB.getMetaTableList(1), "MetaTableID", "J19"));
+			Assert.Equal("J19A", mine(metaDB.getMetaTableList(), "MetaTableID", "J19"));
+			Assert.Equal("J19B", mine(metaDB.getMetaTableList(1), "MetaTableID", "J19"));
 			Assert.Equal("J19A", metaDB.getByName("J19 Parties"));
 			Assert.Equal("J19M", metaDB.getentityproperty("J19A").Tables[0].Rows[0]["mid"]);
 			Assert.Equal("I,U,P,", string.Join(",", Array.ConvertAll(metaDB.builtFieldType().Select(), r => r[0])));
@@ -211,7 +197,7 @@ namespace DataAccess.Tests
 			Db.insert("Metacol", "MetaColId", "J19C1", "AllMastId", "J19AM", "FieldName", "Rate", "DisplayName", "Rate");
 			Db.insert("Metacol", "MetaColId", "J19C2", "AllMastId", "J19AM", "FieldName", "Qty", "T", 1);
 			MetacolDB metacolDB = new MetacolDB();
-			Assert.Equal("J19C1", col(metacolDB.getMetacolList("J19AM"), "MetaColId", ""));
+			Assert.Equal("J19C1", mine(metacolDB.getMetacolList("J19AM"), "MetaColId", ""));
 			Assert.Equal("J19AM", metacolDB.getByMetaColId("J19C1").Tables[0].Rows[0]["AllMastId"]);
 		}
 
@@ -230,8 +216,8 @@ namespace DataAccess.Tests
 			ds.Tables["IntExportMast"].Rows[0]["Name"] = "J20 Tally 9";
 			Assert.True(exportDB.post(ds, EntryEnum.Modify));
 
-			Assert.Equal("J20 Tally 9", col(exportDB.getExportMasterList(), "Name", "J20"));
-			Assert.Equal("J20D2,J20D1", col(exportDB.getExportMapDetList("J20M"), "IntExportDetId", ""));
+			Assert.Equal("J20 Tally 9", mine(exportDB.getExportMasterList(), "Name", "J20"));
+			Assert.Equal("J20D2,J20D1", mine(exportDB.getExportMapDetList("J20M"), "IntExportDetId", ""));
 			Assert.Equal("VCH", exportDB.getExportMasterListByID("J20D1").Tables[0].Rows[0]["ColName"]);
 			Assert.Equal("J20 Tally 9", Db.scalar("SELECT LogDesc FROM LogMast WHERE FactId = 'J20M' AND Entry = 'Modify'"));
 		}
@@ -243,7 +229,7 @@ namespace DataAccess.Tests
 			Db.insert("StockBook", "StockBookId", "J21B", "Name", "J21 Closed", "StockBookActId", "J21ACT", "T", 1);
 			StockBookDB stockBookDB = new StockBookDB();
 
-			Assert.Equal("J21A", col(stockBookDB.getStockBook(), "StockBookId", "J21"));
+			Assert.Equal("J21A", mine(stockBookDB.getStockBook(), "StockBookId", "J21"));
 			Assert.Equal("J21 Closed", stockBookDB.getName("J21B"));
 			DataTable byAct = stockBookDB.getByActId("J21ACT").Tables[0];
 			Assert.Equal("J21A J21W", byAct.Rows[0]["StockBookId"] + " " + byAct.Rows[0]["WorkId"]);
@@ -260,8 +246,8 @@ namespace DataAccess.Tests
 			Db.insert("DocTrType", "DocTrTypeId", "J22C", "Name", "J22 Off", "DocEntityId", "J22E", "Type", 2, "T", 1);
 			DocTrTypeDB docTrTypeDB = new DocTrTypeDB();
 
-			Assert.Equal("J22A", col(docTrTypeDB.getByDocEntityIDCondiString("DocEntityId = 'J22E'"), "DocTrTypeID", ""));
-			Assert.Equal("J22B,J22A", col(docTrTypeDB.getByCondi("DocEntityId = 'J22E' ORDER BY Name"), "DocTrTypeID", ""));
+			Assert.Equal("J22A", mine(docTrTypeDB.getByDocEntityIDCondiString("DocEntityId = 'J22E'"), "DocTrTypeID", ""));
+			Assert.Equal("J22B,J22A", mine(docTrTypeDB.getByCondi("DocEntityId = 'J22E' ORDER BY Name"), "DocTrTypeID", ""));
 			Assert.Equal("J22N", docTrTypeDB.getNoID("J22A"));
 			Assert.Equal(string.Empty, docTrTypeDB.getNoID("J22B"));
 			Assert.Equal("J22 Off", docTrTypeDB.getByID("J22C").Tables[0].Rows[0]["Name"]);
@@ -283,7 +269,7 @@ namespace DataAccess.Tests
 			elementAcDB.fillByAcSuperIDList(ds, "'J23S', 'J23Z'");
 			Assert.Equal(2, ds.Tables["ElementAc"].Rows.Count);
 			DataSet list = elementAcDB.getElementList();
-			Assert.Equal("J23A", col(list, "elementAcId", "J23"));
+			Assert.Equal("J23A", mine(list, "elementAcId", "J23"));
 			Assert.Equal("J23 Cost", list.Tables[0].Select("elementAcId = 'J23A'")[0]["ELEMENTNAME"]);
 		}
 
@@ -298,7 +284,7 @@ namespace DataAccess.Tests
 			companyDB.fillByID(ds, "J24C");
 			Assert.Equal("J24 Traders", ds.Tables["Company"].Rows[0]["CompanyName"]);
 
-			Assert.Equal("J24C", col(companyDB.getCompanyInfo(), "CompanyId", "J24"));
+			Assert.Equal("J24C", mine(companyDB.getCompanyInfo(), "CompanyId", "J24"));
 			companyDB.updateSoftwareID("J24SW");
 			Assert.Equal("J24SW", Db.scalar("SELECT SoftwareId FROM Company WHERE CompanyId = 'J24C'"));
 			Assert.Equal("3", companyDB.getMajorVer("CompanyId = 'J24C'"));
@@ -310,7 +296,7 @@ namespace DataAccess.Tests
 			ds.Tables["Company"].Rows[0]["T"] = 1;
 			Assert.True(companyDB.post(ds, EntryEnum.Modify));
 			Assert.Equal(1, companyDB.getCompanyListByCondi("CompanyId = 'J24C'").Tables[0].Rows[0]["T"]);
-			Assert.Equal(string.Empty, col(companyDB.getCompanyInfo(), "CompanyId", "J24"));
+			Assert.Equal(string.Empty, mine(companyDB.getCompanyInfo(), "CompanyId", "J24"));
 		}
 
 		[Fact]
@@ -374,10 +360,10 @@ namespace DataAccess.Tests
 			BackLogDB backLogDB = new BackLogDB();
 
 			DataSet ds = backLogDB.getBackLogLstByCondi("BackLog.FactId LIKE 'J28%'");
-			Assert.Equal("J28B,J28A", col(ds, "BackLogId", ""));
+			Assert.Equal("J28B,J28A", mine(ds, "BackLogId", ""));
 			DataRow row = ds.Tables[0].Rows[0];
 			Assert.Equal("Bill J28F2 J28 Bills J28 Anil", row["IdLogDesc"] + " " + row["MenuName"] + " " + row["AppUserName"]);
-			Assert.Equal("J28B,J28A", col(backLogDB.getBackLogList(), "BackLogId", "J28"));
+			Assert.Equal("J28B,J28A", mine(backLogDB.getBackLogList(), "BackLogId", "J28"));
 		}
 
 		[Fact]
