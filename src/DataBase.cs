@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Text.RegularExpressions;
 using Common;
 
 namespace DataAccess
@@ -88,6 +89,11 @@ namespace DataAccess
 			return fill(newCommand(null, tran, CommandType.Text, sql, values), new DataSet());
 		}
 
+		internal DataSet ExecuteDataset(IDbConnection conn, string sql, params object[] values)
+		{
+			return fill(newCommand(conn, null, CommandType.Text, sql, values), new DataSet());
+		}
+
 		public object ExecuteScalar(IDbConnection conn, CommandType type, string sql)
 		{
 			return newCommand(conn, null, type, sql).ExecuteScalar();
@@ -121,6 +127,28 @@ namespace DataAccess
 		public void FillDataset(IDbConnection conn, CommandType type, string sql, DataSet ds, params string[] tableNames)
 		{
 			fill(newCommand(conn, null, type, sql), ds, tableNames);
+		}
+
+		internal void FillDataset(IDbConnection conn, string sql, DataSet ds, string tableName, params object[] values)
+		{
+			fill(newCommand(conn, null, CommandType.Text, sql, values), ds, tableName);
+		}
+
+		private static readonly Regex listItem = new Regex("'((?:[^']|'')*)'|[^,\\s'][^,']*");
+
+		/// <summary>
+		/// The items of a caller's list of SQL literals ('a','b' or 1,2) as parameters: adds their values
+		/// to values and returns their names for an IN (...) list.
+		/// </summary>
+		internal static string inList(string list, List<object> values)
+		{
+			string names = string.Empty;
+			foreach (Match item in listItem.Matches(list == null ? string.Empty : list))
+			{
+				names += (names.Length == 0 ? "" : ", ") + "@p" + values.Count;
+				values.Add(item.Groups[1].Success ? item.Groups[1].Value.Replace("''", "'") : item.Value.Trim());
+			}
+			return names;
 		}
 
 		/// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 namespace DataAccess
@@ -42,12 +43,13 @@ namespace DataAccess
 
 		public  void fillByAcSuperIDList(DataSet ds,string acSuperIDInList)
 		{
-			string sqlstring = "SELECT * FROM ElementAc WHERE R = 0 AND T = 0  AND AcSuperID IN(" + acSuperIDInList + ")";
+			List<object> values = new List<object>();
+			string sqlstring = "SELECT * FROM ElementAc WHERE R = 0 AND T = 0  AND AcSuperID IN(" + DataBase.inList(acSuperIDInList, values) + ")";
 		
 			DataBase db=new DataBase();
 			using(IDbConnection conn = db.GetConnection())
 			{
-				db.FillDataset(conn, CommandType.Text, sqlstring, ds, "ElementAc");
+				db.FillDataset(conn, sqlstring, ds, "ElementAc", values.ToArray());
 			}
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.Common;
@@ -255,13 +256,14 @@ namespace DataAccess
        public DataSet getEntryRefIdListByItRefmastIdList(string itRefmastIdList)
        {
         DataBase dataBase = new DataBase();
+        List<object> values = new List<object>();
         string strSelect = "SELECT itRefDetId, EntryRefId, ItRefBaseId, itRefMastId  "
-        + "FROM ItRefDet WHERE ItRefDet.R = 0 AND ItRefDet.ItRefBaseID IN(" + itRefmastIdList + ")";
+        + "FROM ItRefDet WHERE ItRefDet.R = 0 AND ItRefDet.ItRefBaseID IN(" + DataBase.inList(itRefmastIdList, values) + ")";
         
          DataSet ds;
          using (IDbConnection cn = dataBase.GetConnection())
          {
-             ds = dataBase.ExecuteDataset(cn, CommandType.Text, strSelect);
+             ds = dataBase.ExecuteDataset(cn, strSelect, values.ToArray());
          }
          return ds;
        }
@@ -269,13 +271,14 @@ namespace DataAccess
         public int getReccountByItRefMastId(string strItRefMastIdList)
         {
             DataBase dataBase = new DataBase();
+            List<object> values = new List<object>();
 
             string strSelect = "SELECT COUNT(ItRefDet.ItRefmastId) AS totcntRec " 
-            + " FROM ItRefDet WHERE ItRefDet.R = 0 AND  ItRefDet.ItRefMastID IN (" + strItRefMastIdList + ")";
+            + " FROM ItRefDet WHERE ItRefDet.R = 0 AND  ItRefDet.ItRefMastID IN (" + DataBase.inList(strItRefMastIdList, values) + ")";
             Object  obj;
             using (IDbConnection cn = dataBase.GetConnection())
             {
-                obj = dataBase.ExecuteScalar(cn, CommandType.Text, strSelect);
+                obj = dataBase.ExecuteScalar(cn, null, strSelect, values.ToArray());
             	return obj == null ? (0) : (int.Parse(obj.ToString()));
             }
         }

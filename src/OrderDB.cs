@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using Common;
 using Common.Model;
@@ -172,14 +173,15 @@ namespace DataAccess
         public int getReccountByOrderTrackMastId(string strOrdTrackMastIdList)
         {
             DataBase dataBase = new DataBase();
+            List<object> values = new List<object>();
             string strqry = "SELECT COUNT(OrdtrackDet.ordTrackMastId) AS totcntRec "
                             + " FROM OrdtrackDet WHERE OrdtrackDet.T = 0 AND OrdtrackDet.R = 0 "
-                            + " AND  OrdtrackDet.ordTrackMastId IN (" + strOrdTrackMastIdList + ")";
+                            + " AND  OrdtrackDet.ordTrackMastId IN (" + DataBase.inList(strOrdTrackMastIdList, values) + ")";
 
             using (IDbConnection cn = dataBase.GetConnection())
             {
                 object obj;
-                obj = dataBase.ExecuteScalar(cn, CommandType.Text, strqry);
+                obj = dataBase.ExecuteScalar(cn, null, strqry, values.ToArray());
                 return int.Parse(obj.ToString());
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using Common;
 using Common.Model;
@@ -187,31 +188,33 @@ namespace DataAccess
 		{
 			
 			DataBase dataBase = new DataBase();
+			List<object> values = new List<object>();
 		
 				string strCommand = "SELECT poRefDetId, EntryRefId, poRefBaseId, poRefMastId " +
 									"FROM poRefDet " +
 									"WHERE poRefDet.R = 0 " +
-									"AND poRefDet.EntryRefId IN(" + poRefMastIdList + ")" ;
+									"AND poRefDet.EntryRefId IN(" + DataBase.inList(poRefMastIdList, values) + ")" ;
 		
 
 			using (IDbConnection con = dataBase.GetConnection())
 			{
-				return dataBase.ExecuteDataset(con,CommandType.Text,strCommand);
+				return dataBase.ExecuteDataset(con,strCommand,values.ToArray());
 			}
 		}
 		
 		public int getReccountByPoRefMastId(string strPoRefMastIdList)
 		{
 			DataBase dataBase = new DataBase();
+			List<object> values = new List<object>();
 
 			string strCommand = "SELECT COUNT(poRefDet.PoRefMastId) AS totcntRec " +
 								" FROM PoRefDet " +
 								"WHERE PoRefDet.R = 0 " + 
-								" AND  PoRefDet.PoRefMastId IN (" + strPoRefMastIdList + ")";
+								" AND  PoRefDet.PoRefMastId IN (" + DataBase.inList(strPoRefMastIdList, values) + ")";
 
 			using (IDbConnection con = dataBase.GetConnection())
 			{
-				object objRecCount = dataBase.ExecuteScalar(con,CommandType.Text,strCommand);
+				object objRecCount = dataBase.ExecuteScalar(con,null,strCommand,values.ToArray());
 
 				return objRecCount == null ? 0 : int.Parse(objRecCount.ToString());
 

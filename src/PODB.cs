@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using Common;
 using Common.Model;
@@ -249,11 +250,12 @@ namespace DataAccess
 
         public DataSet getEntryRefIdListByPORefmastIdList(string poRefMastIdList)
         {
+            List<object> values = new List<object>();
             string sql = "SELECT poRefDetId, EntryRefId, PoRefBaseId, poRefMastId FROM PoRefDet " + Settings.dbNoLockString +
-                "  WHERE PoRefDet.R = 0 AND PoRefDet.EntryRefId IN(" + poRefMastIdList + ")";
+                "  WHERE PoRefDet.R = 0 AND PoRefDet.EntryRefId IN(" + DataBase.inList(poRefMastIdList, values) + ")";
             DataBase dataBase = new DataBase();
             using (IDbConnection conn = dataBase.GetConnection())
-            return dataBase.ExecuteDataset(conn,CommandType.Text, sql);
+            return dataBase.ExecuteDataset(conn, sql, values.ToArray());
         }
 
 		private static string escapeSql(string value)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using Common;
@@ -189,11 +190,12 @@ namespace DataAccess
 		{
 			DataBase dataBase=new DataBase();
 			IDbConnection dbConn;
-            string sqlCommand = "SELECT itRefDetId, EntryRefId, ItRefBaseId, itRefMastId FROM ItRefDet WHERE ItRefDet.R = 0 AND ItRefDet.EntryRefId IN(" + itRefMastIdList + ")";
+			List<object> values = new List<object>();
+            string sqlCommand = "SELECT itRefDetId, EntryRefId, ItRefBaseId, itRefMastId FROM ItRefDet WHERE ItRefDet.R = 0 AND ItRefDet.EntryRefId IN(" + DataBase.inList(itRefMastIdList, values) + ")";
 
 			using(dbConn = dataBase.GetConnection())
 			{
-				return dataBase.ExecuteDataset(dbConn,System.Data.CommandType.Text,sqlCommand);
+				return dataBase.ExecuteDataset(dbConn,sqlCommand,values.ToArray());
 			}
 		}
 		
@@ -201,15 +203,16 @@ namespace DataAccess
 		{
 			DataBase dataBase=new DataBase();
 			IDbConnection dbConn;
+			List<object> values = new List<object>();
 
 			string sqlCommand  = "SELECT COUNT(ItRefDet.ItRefMastId) AS totcntRec " 
 				+ " FROM ItRefDet "
 				+ " WHERE ItRefDet.R = 0 AND " 
-				+ " ItRefDet.ItRefMastId IN (" + strItRefMastIdList + ")";
+				+ " ItRefDet.ItRefMastId IN (" + DataBase.inList(strItRefMastIdList, values) + ")";
 
 			using(dbConn = dataBase.GetConnection())
 			{
-				object obj = dataBase.ExecuteScalar(dbConn,System.Data.CommandType.Text,sqlCommand);
+				object obj = dataBase.ExecuteScalar(dbConn,null,sqlCommand,values.ToArray());
 				return (obj == null)? 0 : int.Parse(obj.ToString());
 			}
 		}
