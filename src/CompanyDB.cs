@@ -201,7 +201,7 @@ namespace DataAccess
             string majorversion;
             using (System.Data.IDbConnection cn = objdb.GetConnection())
             {
-                majorversion = (string)objdb.ExecuteScalar(cn, CommandType.Text, strSelect);
+                majorversion = objdb.ExecuteScalar(cn, CommandType.Text, strSelect) as string;
             }
             return majorversion;
 
@@ -217,7 +217,7 @@ namespace DataAccess
             string scriptversion;
             using (System.Data.IDbConnection cn = objdb.GetConnection())
             {
-                scriptversion = (string)objdb.ExecuteScalar(cn, CommandType.Text, strSelect);
+                scriptversion = objdb.ExecuteScalar(cn, CommandType.Text, strSelect) as string;
             }
             return scriptversion;
 
@@ -284,7 +284,7 @@ namespace DataAccess
              string strActivePhid;
              using (System.Data.IDbConnection cn = objdb.GetConnection())
              {
-                 strActivePhid = (string)objdb.ExecuteScalar(cn, CommandType.Text, StrSelect);
+                 strActivePhid = objdb.ExecuteScalar(cn, CommandType.Text, StrSelect) as string;
              }
               return strActivePhid;
         }

@@ -68,7 +68,7 @@ namespace DataAccess
            IDbConnection dbConn;
 
            DataSet dSet;
-           string sqlCommand = "SELECT * FROM IntExportDet WHERE R=0 AND T=0 AND IntExportDetID ='" + sqlText(exportMastID) + "'";
+           string sqlCommand = "SELECT * FROM IntExportDet WHERE R=0 AND T=0 AND IntExportMastID ='" + sqlText(exportMastID) + "'";
 
            using (dbConn = dataBase.GetConnection())
            {

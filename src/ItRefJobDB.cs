@@ -154,7 +154,7 @@ namespace DataAccess
             DataBase db = new DataBase();
 
             string condiStr = "1=1";
-            if (mandiMastIDlist != string.Empty)
+            if (!string.IsNullOrEmpty(mandiMastIDlist))
             {
                 condiStr += " AND ItRefJobSum.MandiMastId IN (" + SqlTextList(mandiMastIDlist) + ")";
             }

@@ -107,7 +107,7 @@ namespace DataAccess
                 string existingId = getItCodeByCitCode(Utility.CleanString(ds.Tables["Itmast"].Rows[0]["CitCode"].ToString()));
                 if (existingId != null && existingId != string.Empty)
                 {
-                    if (ds.Tables["Itmast"].Rows[0]["ItMastId"].Equals(existingId))
+                    if (!ds.Tables["Itmast"].Rows[0]["ItMastId"].Equals(existingId))
                     {
                         isValid = false;
                     }
@@ -358,6 +358,8 @@ namespace DataAccess
             {
                 ds = dataBase.ExecuteDataset(dbConn, CommandType.Text, sqlCommand);
             }
+            if (ds.Tables[0].Rows.Count == 0)
+                return headMastId;
             switch (vcType)
             {
                 case "#3":

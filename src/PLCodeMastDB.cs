@@ -239,7 +239,7 @@ namespace DataAccess
 			string sqlCommand = "SELECT PLCodeMast.PLCodeName,PLCodeMast.strCode "
                               + " FROM  PLCodeMast " + Settings.dbNoLockString
                               + " WHERE (PLCodeMast.R = 0) AND (PLCodeMast.T = 0) AND PLCodeMast.type = 2  AND PLCodeMast.PLEntityId='#SALUTE' AND "
-                              + strCondi + "Order by PLCodeMast.PLCodeName";
+                              + strCondi + " Order by PLCodeMast.PLCodeName";
             DataSet dsSalutation;
             using (IDbConnection conn = dataBase.GetConnection())
             {

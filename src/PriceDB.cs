@@ -239,8 +239,8 @@ namespace DataAccess
                             " RateDet.R = 0 AND RateMast.R = 0 and RateMast.T = 0  and ratedet.itmastid+ratedet.itsaleunitid+isnull(ratedet.itsubid,'')+convert(char(20),ratedet.dt,120)+ratemast.tno " +
                             "in(select maxrdet.itmastid+maxrdet.itsaleunitid+isnull(maxrdet.itsubid,'')+max(convert(char(20),maxrdet.dt,120)+maxrmast.tno) from ratedet maxrdet  " +
                             Settings.dbNoLockString + "  inner join ratemast  maxrmast " + Settings.dbNoLockString +
-                            "  on maxrdet.ratemastid=maxrmast.ratemastid where maxrdet.r=0 and maxrmast.r=0 and maxrmast.t=0 and maxrdet.dt<=isnull('" + escapeQuote(toDate) + "',maxrdet.dt) " +
-                            "and maxrmast.pricelistid=isnull('" + escapeQuote(priceListId) + "',maxrmast.pricelistid) " +
+                            "  on maxrdet.ratemastid=maxrmast.ratemastid where maxrdet.r=0 and maxrmast.r=0 and maxrmast.t=0 and maxrdet.dt<=isnull(" + (toDate == null ? "NULL" : "'" + escapeQuote(toDate) + "'") + ",maxrdet.dt) " +
+                            "and maxrmast.pricelistid=isnull(" + (priceListId == null ? "NULL" : "'" + escapeQuote(priceListId) + "'") + ",maxrmast.pricelistid) " +
                             "group by maxrdet.itmastid,maxrdet.itsaleunitid,maxrdet.itsubid)) " +
                             "as LatestRdt ON ItMastUnit.Itmastid=LatestRdt.ItMastId and ItMastUnit.UnitId=LatestRdt.ItSaleUnitId and  isnull(itsub.itsubid,'') = isnull(LatestRdt.itsubid,'') " +
                             "where itMastUnit.type=2 and " + itemcondiString + "order by " +

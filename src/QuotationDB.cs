@@ -185,10 +185,10 @@ namespace DataAccess
 				" quotdet.discount,quotdet.disrate,quotdet.qty,quotdet.TaxRate,quotdet.Tax,itmast.itname, " +
 				" itmast.citcode,unit.unitname from quotmast  "+ Settings.dbNoLockString + 
 				"  left join quotdet  "+ Settings.dbNoLockString +
-				" on quotmast.quotmastid=quotdet.quotmastid left join unit " + Settings.dbNoLockString +
-				"  on unit.unitid=quotdet.unitid  left join itmast  "+ Settings.dbNoLockString +
-				"  on quotdet.itmastid=itmast.itmastid " +
-				" where quotmast.T=0 and quotmast.R=0 and quotdet.T=0 and quotdet.R=0 and unit.T=0 and unit.R=0 and itmast.T=0 and itmast.R=0 and " + 
+				" on quotmast.quotmastid=quotdet.quotmastid and quotdet.T=0 and quotdet.R=0 left join unit " + Settings.dbNoLockString +
+				"  on unit.unitid=quotdet.unitid and unit.T=0 and unit.R=0 left join itmast  "+ Settings.dbNoLockString +
+				"  on quotdet.itmastid=itmast.itmastid and itmast.T=0 and itmast.R=0 " +
+				" where quotmast.T=0 and quotmast.R=0 and " + 
 				" quotmast.quotmastId in ('"+ escapeSql(strQuotMastID)+ "') order by quotdet.quotmastid, quotdet.slno ";
 			using(IDbConnection conn = myDataBase.GetConnection())
 			{

@@ -77,7 +77,7 @@ namespace DataAccess
 				string newUnitName = ds.Tables["Unit"].Rows[0]["UnitName"].ToString().Trim();
 				string previousUnitName = getNameByUnitId(unitId).Trim();
 
-				string sqlString = "SELECT Unit.* FROM Unit " + Common.Settings.dbNoLockString + "  WHERE Unit.T = 0 AND Unit.R =0 AND Unit.ConvUnitId = '"+escapeQuotes(unitId)+"' OR Unit.StockUnitId = '"+escapeQuotes(unitId)+"'";
+				string sqlString = "SELECT Unit.* FROM Unit " + Common.Settings.dbNoLockString + "  WHERE Unit.T = 0 AND Unit.R =0 AND (Unit.ConvUnitId = '"+escapeQuotes(unitId)+"' OR Unit.StockUnitId = '"+escapeQuotes(unitId)+"')";
 				DataSet ds1 = dataBase.ExecuteDataset(tran, CommandType.Text, sqlString);
 				if(ds1.Tables[0].Rows.Count != 0)
 				{
@@ -190,7 +190,7 @@ namespace DataAccess
 		public DataSet getByConvUnitId(string unitId)
 		{
 			DataBase db=new DataBase();
-			string sqlstring="SELECT unit.unitid,unit.unitname FROM unit " + Common.Settings.dbNoLockString + "  where unit.R=0 and unit.T=0 AND Unit.ConvUnitId ='"+escapeQuotes(unitId)+"'"+ " OR Unit.UnitId = '"+escapeQuotes(unitId)+"'" ;
+			string sqlstring="SELECT unit.unitid,unit.unitname FROM unit " + Common.Settings.dbNoLockString + "  where unit.R=0 and unit.T=0 AND (Unit.ConvUnitId ='"+escapeQuotes(unitId)+"'"+ " OR Unit.UnitId = '"+escapeQuotes(unitId)+"')" ;
 			using(IDbConnection conn = db.GetConnection())
 			{
 				return db.ExecuteDataset(conn,CommandType.Text,sqlstring);

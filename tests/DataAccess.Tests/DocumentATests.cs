@@ -298,6 +298,7 @@ namespace DataAccess.Tests
 			Assert.Equal(new object[] { 30m, 22m }, col(list, "Rate"));
 			Assert.Equal(new object[] { DBNull.Value, "B-DA" }, col(list, "BatchNo"));
 			Assert.Equal(new object[] { "Tools DA", "Tools DA" }, col(list, "ItGrpName"));
+			Assert.Equal(new object[] { 35m, 22m }, col(priceDB.getPriceListByCondi("J47L", null, "ItMastUnit.ItMastId IN ('DA-I','DA-J') ", "DA-L", null), "Rate"));
 
 			DataSet rateList = priceDB.getPriceList("J47L", "2024-04-15");
 			Assert.Equal(new object[] { "DA-J", "DA-I" }, col(rateList, "ItMastId"));

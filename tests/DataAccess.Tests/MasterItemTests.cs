@@ -118,12 +118,12 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void itemPostRefusesANewEntryOfAnItemAlreadySavedWithThatCode()
+		public void itemPostRefusesANewItemWithACodeAlreadySaved()
 		{
 			ItmastDB itmastDB = new ItmastDB();
 			Assert.True(itmastDB.post(newItem("MIRC1", "MIRC Valve", "MIRC-V"), EntryEnum.New));
-			Assert.False(itmastDB.post(newItem("MIRC1", "MIRC Valve 2", "MIRC-V"), EntryEnum.New));
-			Assert.Equal("MIRC Valve", itmastDB.getItNameByItmastId("MIRC1"));
+			Assert.False(itmastDB.post(newItem("MIRC2", "MIRC Valve 2", "MIRC-V"), EntryEnum.New));
+			Assert.Equal("MIRC1", itmastDB.getItCodeByCitCode("MIRC-V"));
 		}
 
 		[Fact]

@@ -65,6 +65,7 @@ namespace DataAccess.Tests
 			Assert.Equal("J14B,J14A", mine(plCodeDB.getPLCodeMastListByCondi("PLParentId = 'J14G'"), "PLCodeMastId", ""));
 			Assert.Equal("Shri", plCodeDB.getNameKByCondi("PLCodeMastId = 'J14A'"));
 			Assert.Equal("DR,MR", mine(plCodeDB.getSaluteByPLGrpCode("PLParentId = 'J14G'"), "StrCode", ""));
+			Assert.Equal("DR,MR", mine(plCodeDB.getSaluteByPLGrpCode("PLParentId = 'J14G' AND StrCode IS NOT NULL"), "StrCode", ""));
 		}
 
 		[Fact]
@@ -218,7 +219,7 @@ namespace DataAccess.Tests
 
 			Assert.Equal("J20 Tally 9", mine(exportDB.getExportMasterList(), "Name", "J20"));
 			Assert.Equal("J20D2,J20D1", mine(exportDB.getExportMapDetList("J20M"), "IntExportDetId", ""));
-			Assert.Equal("VCH", exportDB.getExportMasterListByID("J20D1").Tables[0].Rows[0]["ColName"]);
+			Assert.Equal("DATE,VCH", mine(exportDB.getExportMasterListByID("J20M"), "IntExportDetId", "", "ColName", true));
 			Assert.Equal("J20 Tally 9", Db.scalar("SELECT LogDesc FROM LogMast WHERE FactId = 'J20M' AND Entry = 'Modify'"));
 		}
 
