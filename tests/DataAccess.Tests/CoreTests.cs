@@ -17,7 +17,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J01_unitSaveLoadAndModifyRenamesCompoundUnits()
+		public void unitSaveLoadAndModifyRenamesCompoundUnits()
 		{
 			UnitDB unitDB = new UnitDB();
 			Assert.True(unitDB.post(newUnit("J01S", "Kg", "#S1", null), EntryEnum.New));
@@ -36,7 +36,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J03_rackSaveLoadAndLookups()
+		public void rackSaveLoadAndLookups()
 		{
 			RackDB rackDB = new RackDB();
 			RackDS ds = new RackDS();

@@ -51,7 +51,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J29_deliveryOrderTakesTheNextNumberOfItsSectionAndLoads()
+		public void deliveryOrderTakesTheNextNumberOfItsSectionAndLoads()
 		{
 			Db.insert("NoMast", "NoMastId", "J29N", "Pfix", "DO/", "Sfix", "/24", "NoWidth", 3);
 			Db.insert("NoCounter", "NoMastId", "J29N", "LocId", "DA-L", "SecId", "J29S", "LastNo", 4L);
@@ -78,7 +78,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J30_deliveryOrderLists()
+		public void deliveryOrderLists()
 		{
 			DODB dodb = new DODB();
 			DODS ds = newDO("J30A", null, 1, "DA-L", "J30/", "1", "");
@@ -121,7 +121,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J31_quotationSaveLoadAndLists()
+		public void quotationSaveLoadAndLists()
 		{
 			Db.insert("NoMast", "NoMastId", "J31N", "Pfix", "Q31/", "NoWidth", 2);
 			QuotationDB quotDB = new QuotationDB();
@@ -149,7 +149,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J32_orderSaveLoadTrackNumbersAndLists()
+		public void orderSaveLoadTrackNumbersAndLists()
 		{
 			Db.insert("NoMast", "NoMastId", "J32N", "Pfix", "O32/", "Sfix", "/24", "NoWidth", 3);
 			OrderDB orderDB = new OrderDB();
@@ -179,7 +179,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J33_form515SaveLoadAndLists()
+		public void form515SaveLoadAndLists()
 		{
 			Db.insert("NoMast", "NoMastId", "J33N", "Pfix", "F33/", "NoWidth", 2);
 			Db.insert("LocSec", "LocSecId", "J33S", "Name", "Sec 33");
@@ -215,7 +215,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J44_provisionSavesProvTrMastOrBillMastFor403AndLists()
+		public void provisionSavesProvTrMastOrBillMastFor403AndLists()
 		{
 			Db.insert("AcMast", "AcMastId", "J44B", "Account", "Prepaid 44", "AcType", 2);
 			Db.insert("AcMast", "AcMastId", "J44E", "Account", "Rent 44", "AcType", 2);
@@ -249,7 +249,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J45_rateEntrySaveLoadAndLists()
+		public void rateEntrySaveLoadAndLists()
 		{
 			rates("J45R", "J45L", D, "DA-I", "DA-U", "DA-S", 10m, "DA-J", "DA-U", null, 20m);
 			rates("J45S", "J45L", D, "DA-I", "DA-U", null, 11m);
@@ -268,7 +268,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J46_itemRateIsTheLatestOnTheDateAndEmptyWithoutItemOrList()
+		public void itemRateIsTheLatestOnTheDateAndEmptyWithoutItemOrList()
 		{
 			rates("J46R", "J46L", D, "DA-I", "DA-U", null, 10m);
 			rates("J46S", "J46L", D.AddDays(10), "DA-I", "DA-U", null, 12m, "DA-I", "DA-U", "DA-S", 50m);
@@ -286,7 +286,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J47_priceListOnADateTakesTheLatestRatePerItemAndUnit()
+		public void priceListOnADateTakesTheLatestRatePerItemAndUnit()
 		{
 			rates("J47R", "J47L", D, "DA-I", "DA-U", "DA-S", 20m, "DA-J", "DA-U", null, 30m);
 			rates("J47S", "J47L", D.AddDays(10), "DA-I", "DA-U", "DA-S", 22m);

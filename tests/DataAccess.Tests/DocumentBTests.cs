@@ -27,7 +27,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J34_purchaseOrderPostLoadAndModify()
+		public void purchaseOrderPostLoadAndModify()
 		{
 			Db.insert("NoMast", "NoMastId", "J34N", "Pfix", "PO/", "Sfix", "/24", "NoWidth", 4);
 			PODB poDB = new PODB();
@@ -51,7 +51,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J35_poListsAndReport()
+		public void poListsAndReport()
 		{
 			PODB poDB = new PODB();
 			run(true, (t, db) => poDB.post(po("J35P", null, "35P"), EntryEnum.New, t, db));
@@ -74,7 +74,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J36_poClearancePostLoadAndModify()
+		public void poClearancePostLoadAndModify()
 		{
 			Db.insert("NoMast", "NoMastId", "J36N", "Pfix", "CL", "NoWidth", 2);
 			POClearDB clearDB = new POClearDB();
@@ -97,7 +97,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J37_poClearanceListsAndPendingPOs()
+		public void poClearanceListsAndPendingPOs()
 		{
 			POClearDB clearDB = new POClearDB();
 			run(true, (t, db) => new PODB().post(po("J37P", null, "37P"), EntryEnum.New, t, db));
@@ -132,7 +132,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J38_goodsNotePostLoadAndModify()
+		public void goodsNotePostLoadAndModify()
 		{
 			Db.insert("NoMast", "NoMastId", "J38N", "Pfix", "GRN-", "NoWidth", 3);
 			GoodsDB goodsDB = new GoodsDB();
@@ -159,7 +159,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J39_goodsLists()
+		public void goodsLists()
 		{
 			GoodsDB goodsDB = new GoodsDB();
 			run(true, (t, db) => goodsDB.post(goods("J39G", null, "39G"), EntryEnum.New, t, db));
@@ -188,7 +188,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J40_goodsReports()
+		public void goodsReports()
 		{
 			Db.insert("LocSec", "LocSecId", "J40L", "Name", "Loc J40");
 			GoodsDB goodsDB = new GoodsDB();
@@ -214,7 +214,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J41_tradeBillPostPassesItsNumberOnAndLoads()
+		public void tradeBillPostPassesItsNumberOnAndLoads()
 		{
 			Db.insert("NoMast", "NoMastId", "J41N", "Pfix", "TR", "Sfix", "-A", "NoWidth", 2);
 			TradeDB tradeDB = new TradeDB();
@@ -239,7 +239,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J42_tradeLists()
+		public void tradeLists()
 		{
 			TradeDB tradeDB = new TradeDB();
 			Db.insert("OrderMast", "OrderMastId", "J42O", "BillNo", "ORD-42", "PartyBillNo", "PO-42");
@@ -275,7 +275,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J43_tradeHistoryAndReports()
+		public void tradeHistoryAndReports()
 		{
 			TradeDB tradeDB = new TradeDB();
 			run(true, (t, db) => tradeDB.post(trade("J43A", null, "43A"), EntryEnum.New, t, db));

@@ -30,7 +30,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J02_unitLookups()
+		public void unitLookups()
 		{
 			Db.insert("Unit", "UnitId", "J02S", "UnitName", "J02 Kg", "UnitTypeId", "#S1", "ConvQty", 1m);
 			Db.insert("Unit", "UnitId", "J02C", "UnitName", "J02 Bag", "UnitTypeId", "#C1", "ConvQty", 50m, "ConvUnitId", "J02S", "StockUnitId", "J02S");
@@ -54,7 +54,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J04_locationKindSaveLoadAndLookups()
+		public void locationKindSaveLoadAndLookups()
 		{
 			LocKindDB kindDB = new LocKindDB();
 			KindDS ds = new KindDS();
@@ -76,7 +76,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J05_itemBatchSaveLoadAndLookups()
+		public void itemBatchSaveLoadAndLookups()
 		{
 			ItBatchDB batchDB = new ItBatchDB();
 			ItBatchDS ds = new ItBatchDS();
@@ -101,7 +101,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J06_itemSaveLoad()
+		public void itemSaveLoad()
 		{
 			ItmastDB itmastDB = new ItmastDB();
 			ItmastDS ds = newItem("J06A", "J06 Pipe", "J06-P");
@@ -127,7 +127,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J07_itemLookups()
+		public void itemLookups()
 		{
 			Db.insert("Unit", "UnitId", "J07U", "UnitName", "J07 Pc");
 			Db.insert("ItMast", "ItMastId", "J07G", "ItName", "J07 Group", "Type", 1);
@@ -190,7 +190,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J08_itemUnitsAndRack()
+		public void itemUnitsAndRack()
 		{
 			Db.insert("Unit", "UnitId", "J08U", "UnitName", "J08 Kg");
 			Db.insert("Unit", "UnitId", "J08V", "UnitName", "J08 Bag");
@@ -208,7 +208,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J09_itemTradeAccounts()
+		public void itemTradeAccounts()
 		{
 			item("J09A", "J09 Oil", "J09-O", "ItVatGrpId", "J09V", "sAcmastId", "J09S", "pAcmastId", "J09P");
 			Db.insert("TradeItConfig", "TradeItConfigId", "J09T", "ItVatGrpId", "J09V", "VcTypeId", "#3", "VcTypeSubId", "J09B", "AcmastId", "J09AC", "AcSubId", "J09SB");
@@ -231,7 +231,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J10_itemRegisters()
+		public void itemRegisters()
 		{
 			Db.insert("AcMast", "AcMastId", "J10AC", "Account", "J10 Sales");
 			Db.insert("ItMast", "ItMastId", "J10G", "ItName", "J10 Group", "Type", 1);
@@ -254,7 +254,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J11_consumerItems()
+		public void consumerItems()
 		{
 			Db.insert("ConsItem", "ConsItemId", "J11A", "ItName", "J11 Tea", "CitCode", "J11-T", "Type", 2);
 			Db.insert("ConsItem", "ConsItemId", "J11B", "ItName", "J11 Cup", "CitCode", "J11-C", "Type", 2, "T", 1);
@@ -273,7 +273,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J12_itemClasses()
+		public void itemClasses()
 		{
 			Db.insert("PipeProduct", "PipeProductId", "J12P", "Name", "J12 Prod", "Code", "P", "StockCount", "M", "Mcolumn", "Mtr", "Type", 2);
 			Db.insert("PipeDim", "PipeDimId", "J12D", "Name", "J12 Dim", "Code", "D");

@@ -32,7 +32,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J13_langDictSaveLoadAndWordLookup()
+		public void langDictSaveLoadAndWordLookup()
 		{
 			LangDictDB langDictDB = new LangDictDB();
 			Assert.True(langDictDB.post(word("J13A", "J13 bill", "Bil"), EntryEnum.New));
@@ -47,7 +47,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J14_plCodeSaveLoadAndLists()
+		public void plCodeSaveLoadAndLists()
 		{
 			PLCodeMastDB plCodeDB = new PLCodeMastDB();
 			Assert.True(plCodeDB.post(plCode("J14G", "J14 Salutes", null, "J14E", 1, null), EntryEnum.New));
@@ -69,7 +69,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J15_plCodeListFromTheCachedCodes()
+		public void plCodeListFromTheCachedCodes()
 		{
 			Db.insert("PLCodeMast", "PLCodeMastId", "J15A", "PLCodeName", "J15 One", "PLEntityId", "J15E", "Type", 2, "IntCode", 1, "StrCode", "O");
 			Db.insert("PLCodeMast", "PLCodeMastId", "J15B", "PLCodeName", "J15 Two", "PLEntityId", "J15E", "Type", 2, "IntCode", 2, "StrCode", "T");
@@ -87,7 +87,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J16_placeSaveLoadAndLookups()
+		public void placeSaveLoadAndLookups()
 		{
 			PlaceMastDB placeDB = new PlaceMastDB();
 			Assert.True(placeDB.post(place("J16A", "J16 Town", "J16P"), EntryEnum.New));
@@ -108,7 +108,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J17_placeHierarchyListsAndLookups()
+		public void placeHierarchyListsAndLookups()
 		{
 			string[] chain = { "#ROOT", "J17C", "J17S", "J17D", "J17T" };
 			for (int i = 1; i < chain.Length; i++)
@@ -146,7 +146,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J18_favoritesSaveLoadAndLookups()
+		public void favoritesSaveLoadAndLookups()
 		{
 			Db.insert("MenuItem", "MenuItemId", "J18M1", "MenuName", "Bills", "SoftwareId", "J18SW");
 			Db.insert("MenuItem", "MenuItemId", "J18M2", "MenuName", "Stock", "SoftwareId", "J18OT");
@@ -171,7 +171,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J19_metaTableSaveLoadListsAndMetacols()
+		public void metaTableSaveLoadListsAndMetacols()
 		{
 			MetaDB metaDB = new MetaDB();
 			MetaTableDS ds = new MetaTableDS();
@@ -203,7 +203,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J20_exportMapSaveLoadAndLists()
+		public void exportMapSaveLoadAndLists()
 		{
 			InteropDataExportDB exportDB = new InteropDataExportDB();
 			InteropDataExportDS ds = new InteropDataExportDS();
@@ -224,7 +224,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J21_stockBookLookups()
+		public void stockBookLookups()
 		{
 			Db.insert("StockBook", "StockBookId", "J21A", "Name", "J21 Main", "StockBookActId", "J21ACT", "WorkId", "J21W");
 			Db.insert("StockBook", "StockBookId", "J21B", "Name", "J21 Closed", "StockBookActId", "J21ACT", "T", 1);
@@ -240,7 +240,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J22_docTrTypeLookups()
+		public void docTrTypeLookups()
 		{
 			Db.insert("DocTrType", "DocTrTypeId", "J22A", "Name", "J22 Sale", "DocEntityId", "J22E", "NoMastId", "J22N", "Type", 2);
 			Db.insert("DocTrType", "DocTrTypeId", "J22B", "Name", "J22 Group", "DocEntityId", "J22E", "Type", 1);
@@ -255,7 +255,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J23_elementAccountsSaveAndLists()
+		public void elementAccountsSaveAndLists()
 		{
 			Db.insert("Element", "ElementId", "J23E", "ElementName", "J23 Cost");
 			Db.insert("Element", "ElementId", "J23X", "ElementName", "J23 Gone", "R", 1);
@@ -275,7 +275,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J24_companySaveLoadAndSettings()
+		public void companySaveLoadAndSettings()
 		{
 			CompanyDB companyDB = new CompanyDB();
 			CompanyDS ds = new CompanyDS();
@@ -301,7 +301,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J25_financialYearAddsItsPeriodOnce()
+		public void financialYearAddsItsPeriodOnce()
 		{
 			Db.insert("LocSec", "LocSecId", "J25L", "Name", "J25 Branch");
 			Settings.LocationInfo saved = Settings.locationInfo;
@@ -323,7 +323,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J26_lastSentTNoWithAndWithoutConnectionString()
+		public void lastSentTNoWithAndWithoutConnectionString()
 		{
 			Db.insert("Company", "CompanyId", "J26A", "LastSendTNo", "0000000007");
 			Db.insert("Company", "CompanyId", "J26B", "LastSendTNo", "0000000009");
@@ -340,7 +340,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J27_oneTimeScriptUpdated()
+		public void oneTimeScriptUpdated()
 		{
 			Db.insert("OneTimeScript", "OneTimeScriptId", "J27A", "ScriptName", "J27_a.sql");
 			Db.insert("OneTimeScript", "OneTimeScriptId", "J27B", "ScriptName", "J27_b.sql", "R", 1);
@@ -350,7 +350,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J28_backLogOfTheCompanionDatabase()
+		public void backLogOfTheCompanionDatabase()
 		{
 			string backLog = new NpgsqlConnectionStringBuilder(Db.ConnectionString).Database + "_p.BackLog";
 			Db.insert("MenuItem", "MenuItemId", "J28M", "MenuName", "J28 Bills");

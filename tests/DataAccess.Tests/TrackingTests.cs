@@ -44,7 +44,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J48_pendingGoodsNotesListOnlyUnbilledQuantities()
+		public void pendingGoodsNotesListOnlyUnbilledQuantities()
 		{
 			Db.insert("ItMast", "ItMastId", "J48I", "ItName", "Rice", "Type", 2, "BasicUnitId", "J48U");
 			Db.insert("Unit", "UnitId", "J48U", "UnitName", "Kg");
@@ -75,7 +75,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J49_unrealisedStockIsGoodsLessBilledUpToTheDate()
+		public void unrealisedStockIsGoodsLessBilledUpToTheDate()
 		{
 			goodsLot("J49", 1, 10m, 4m, "J49A", null);
 			goodsLot("J49", 2, 5m, 5m, "J49A", null);
@@ -92,7 +92,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J50_pendingOrdersAreOrderedLessFulfilled()
+		public void pendingOrdersAreOrderedLessFulfilled()
 		{
 			Db.insert("ItMast", "ItMastId", "J50I", "ItName", "Oil", "Type", 2);
 			Db.insert("Unit", "UnitId", "J50U", "UnitName", "Litre");
@@ -119,7 +119,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J51_itemReferencesFollowTheLotsMovements()
+		public void itemReferencesFollowTheLotsMovements()
 		{
 			Db.insert("ItMast", "ItMastId", "J51I", "ItName", "Tea", "Type", 2);
 			Db.insert("AcMast", "AcMastId", "J51S", "Account", "S-51", "Name", "Sub 51", "AcType", 2);
@@ -164,7 +164,7 @@ namespace DataAccess.Tests
 			Assert.Equal("S-51", rows(db.getAcSubNoListByBillmstId("J51BM")).Single()["Account"]);
 		}
 		[Fact]
-		public void J52_jobWorkReferencesBalancePerPartyAndWork()
+		public void jobWorkReferencesBalancePerPartyAndWork()
 		{
 			Db.insert("ItMast", "ItMastId", "J52I", "ItName", "Cotton", "Type", 2, "BasicUnitId", "J52U");
 			Db.insert("Unit", "UnitId", "J52U", "UnitName", "Bale");
@@ -192,7 +192,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J53_currentStockIsPurchasesLessSales()
+		public void currentStockIsPurchasesLessSales()
 		{
 			Db.insert("LocSec", "LocSecId", "J53L1", "Name", "Shop");
 			Db.insert("LocSec", "LocSecId", "J53L2", "Name", "Store");
@@ -209,7 +209,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J54_linkedAccountsOfASubAccountWithOpeningBalance()
+		public void linkedAccountsOfASubAccountWithOpeningBalance()
 		{
 			Db.insert("AcMast", "AcMastId", "J54A", "Account", "Debtors 54", "LinkSub", 1);
 			Db.insert("AcMast", "AcMastId", "J54N", "Account", "Plain 54");
@@ -224,7 +224,7 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void J55_debitNoteTermsListTheirLiveSubAccounts()
+		public void debitNoteTermsListTheirLiveSubAccounts()
 		{
 			Db.insert("AcMast", "AcMastId", "J55S", "Account", "S-55", "Name", "Sub 55", "AcType", 2);
 			Db.insert("DNoteTerm", "DNoteTermId", "J55T1", "QuotMastId", "J55N", "AcMastId", "J55A", "AcHeadId", "J55H", "AcSubId", "J55S");
