@@ -121,12 +121,12 @@ namespace DataAccess
 
             String strFinPeriodId = "#F";
 
-            DateTime CurrdateTime = DateTime.Parse(strYearStartDt);
-            String year1 = CurrdateTime.Year.ToString();
+            DateTime yearStart = DateTime.Parse(strYearStartDt);
+            String year1 = yearStart.Year.ToString();
             int yearrlen1 = year1.Length;
 
-            DateTime CurrdateTime1 = DateTime.Parse(strYearEndDt);
-            String year2 = CurrdateTime1.Year.ToString();
+            DateTime yearEnd = DateTime.Parse(strYearEndDt);
+            String year2 = yearEnd.Year.ToString();
             int yearrlen2 = year2.Length;
 
             strFinPeriodId = strFinPeriodId + year1.Substring((yearrlen1 - 2), 2);
@@ -139,17 +139,17 @@ namespace DataAccess
             {
                 using (System.Data.IDbConnection cn = objdb.GetConnection())
                 {
-                    IDbTransaction TrAA = cn.BeginTransaction(IsolationLevel.ReadCommitted);
-                    objdb.ExecuteNonQuery(TrAA, CommandType.Text, strLocUpdate);
+                    IDbTransaction tran = cn.BeginTransaction(IsolationLevel.ReadCommitted);
+                    objdb.ExecuteNonQuery(tran, CommandType.Text, strLocUpdate);
 
-                    DataSet ds = objdb.ExecuteDataset(TrAA, CommandType.Text, strFinPeriodSelect);
+                    DataSet ds = objdb.ExecuteDataset(tran, CommandType.Text, strFinPeriodSelect);
 
                     if (ds.Tables[0].Rows.Count == 0 && ds.Tables[0] != null)
                     {
-                        objdb.ExecuteNonQuery(TrAA, CommandType.Text, stInsertFinPeriod);
+                        objdb.ExecuteNonQuery(tran, CommandType.Text, stInsertFinPeriod);
                     }
 
-                    TrAA.Commit();
+                    tran.Commit();
                     return true;
                 }
 
@@ -162,12 +162,12 @@ namespace DataAccess
 
         public void updateSoftwareID(String softwareID)
         {
-            String SelectStr = "UPDATE company set softwareid ='" + escapeSql(softwareID) + "'";
+            String strUpdate = "UPDATE company set softwareid ='" + escapeSql(softwareID) + "'";
 
             DataBase objdb = new DataBase();
             using (System.Data.IDbConnection cn = objdb.GetConnection())
             {
-                objdb.ExecuteNonQuery(cn, CommandType.Text, SelectStr);
+                objdb.ExecuteNonQuery(cn, CommandType.Text, strUpdate);
             }
         }
 

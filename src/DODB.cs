@@ -50,15 +50,15 @@ public class DODB {
     private void replanceNewNo(DODS ds, IDbTransaction tran, DataBase dataBase) {
         DataRow row = ds.Tables["DOMast"].Rows[0];
         LocDB loc = new LocDB();
-        string pLocBrPostFix = loc.getBrPfix(row["LOCID"].ToString());
-        string sLocBrPostFix = loc.getBrPfix(row["SECID"].ToString());
+        string pLocBrPfix = loc.getBrPfix(row["LOCID"].ToString());
+        string sLocBrPfix = loc.getBrPfix(row["SECID"].ToString());
         if (row["NoEntryType"].ToString() == "0") {
             string noMastId = row["NoMastId"].ToString();
             string pLocId = row["LocId"].ToString();
             string sLocId = row["SecId"].ToString();
             DateTime dt = DateTime.Parse(row["dt"].ToString());
             NomastDB nomastDb = new NomastDB();
-            Number no = nomastDb.newBillNo(noMastId, pLocId, sLocId, pLocBrPostFix, sLocBrPostFix, dt, tran, dataBase);
+            Number no = nomastDb.newBillNo(noMastId, pLocId, sLocId, pLocBrPfix, sLocBrPfix, dt, tran, dataBase);
             row["BillNo"] = no.no;
             row["Pfix"] = no.pPfix;
             row["Vcno"] = no.vcNo;

@@ -56,12 +56,12 @@ namespace DataAccess
 						string noMastId = dr["NoMastId"].ToString();
 						string locID = dr["LocId"].ToString();
 						string secid = dr["SecId"].ToString();
-						NomastDB printDB = new NomastDB();
-						Common.Model.Number nu = printDB.newBillNo(noMastId, locID, secid,string.Empty,string.Empty,DateTime.Parse(ds.Tables["Form515"].Rows[0]["dt"].ToString()), tran, db);
-						ds.Tables["Form515"].Rows[0]["Form515No"]= nu.no;
-						ds.Tables["Form515"].Rows[0]["Pfix"]= nu.pPfix;
-						ds.Tables["Form515"].Rows[0]["Vcno"]= nu.vcNo;
-						ds.Tables["Form515"].Rows[0]["Sfix"]= nu.sPfix;
+						NomastDB nomastDB = new NomastDB();
+						Common.Model.Number number = nomastDB.newBillNo(noMastId, locID, secid,string.Empty,string.Empty,DateTime.Parse(ds.Tables["Form515"].Rows[0]["dt"].ToString()), tran, db);
+						ds.Tables["Form515"].Rows[0]["Form515No"]= number.no;
+						ds.Tables["Form515"].Rows[0]["Pfix"]= number.pPfix;
+						ds.Tables["Form515"].Rows[0]["Vcno"]= number.vcNo;
+						ds.Tables["Form515"].Rows[0]["Sfix"]= number.sPfix;
 					}
 					ds.Tables["LogMast"].Rows[0]["LogDesc"]=ds.Tables["Form515"].Rows[0]["Form515Id"];
 					db.UpdateDataset(ds,entry,tran,"Form515","Form515Id");

@@ -65,9 +65,9 @@ namespace DataAccess
 			bool flag = true;
 			if (myLangDictRow["EngWord"].ToString() != string.Empty)
 			{
-				string facilityId = getLangDictIdByEngWord(Utility.CleanString(myLangDictRow["EngWord"].ToString()),tran,dataBase);
+				string langDictId = getLangDictIdByEngWord(Utility.CleanString(myLangDictRow["EngWord"].ToString()),tran,dataBase);
 	
-				if (facilityId != null && facilityId != string.Empty) 
+				if (langDictId != null && langDictId != string.Empty) 
 				{
 					if (entry == EntryEnum.New ) 
 					{
@@ -75,7 +75,7 @@ namespace DataAccess
 					}
 					else 
 					{
-						if (facilityId != myLangDictRow["LangDictId"].ToString()) 
+						if (langDictId != myLangDictRow["LangDictId"].ToString()) 
 						{
 							flag = false;
 						}

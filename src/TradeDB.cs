@@ -175,15 +175,15 @@ namespace DataAccess
 
 		private bool validateNumber(TradeDS ds, IDbTransaction tran, DataBase dataBase)
 		{
-			bool x = true;
+			bool flag = true;
 
 			if (ds.Tables["Billmast"].Rows[0]["NoEntryType"].ToString()!="0")
 			{
 				NomastDB nomastDB=new NomastDB();
-				x=nomastDB.validateMannualNo(ds.Tables["Billmast"].Rows[0],
+				flag=nomastDB.validateMannualNo(ds.Tables["Billmast"].Rows[0],
 				   ds.Tables["Billmast"],"BillNo","Dt",tran, dataBase);
 			}
-			return x;
+			return flag;
 		}
 		
 		public DataSet getEntryRefIdListByItRefmastIdList(string itRefMastIdList)
@@ -309,13 +309,13 @@ namespace DataAccess
 				+ " Billmast "
 				+ "WHERE R = 0 AND Billmastid ='" + sqlText(billmastID) + "'";
 
-			DateTime x;
+			DateTime billDt;
 
 			using(dbConn = dataBase.GetConnection())
 			{
-				x = System.DateTime.Parse  (dataBase.ExecuteScalar(dbConn,System.Data.CommandType.Text,sqlCommand).ToString ());
+				billDt = System.DateTime.Parse  (dataBase.ExecuteScalar(dbConn,System.Data.CommandType.Text,sqlCommand).ToString ());
 			}
-			return x;
+			return billDt;
 		}
 
 		public DataSet getBatchNoListByBillmastId (string billmastID)
