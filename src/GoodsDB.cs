@@ -70,26 +70,21 @@ namespace DataAccess
 
         private void replanceTranNoToOthers(GoodsDS ds)
         {
-            DataRow dr;
-
-            foreach (DataRow dr_Loopvariable in ds.Tables["ItRefMast"].Rows)
+            foreach (DataRow dr in ds.Tables["ItRefMast"].Rows)
             {
-                dr = dr_Loopvariable;
                 if (dr.RowState == System.Data.DataRowState.Deleted) { continue; }
 
                 dr["TNO"] = ds.Tables["GoodsMast"].Rows[0]["TNO"];
 
             }
-            foreach (DataRow dr_Loopvariable in ds.Tables["ItRefDet"].Rows)
+            foreach (DataRow dr in ds.Tables["ItRefDet"].Rows)
             {
-                dr = dr_Loopvariable;
                 if (dr.RowState == System.Data.DataRowState.Deleted) { continue; }
 
                 dr["TNO"] = ds.Tables["GoodsMast"].Rows[0]["TNO"];
             }
-            foreach (DataRow dr_Loopvariable in ds.Tables["LogMast"].Rows)
+            foreach (DataRow dr in ds.Tables["LogMast"].Rows)
             {
-                dr = dr_Loopvariable;
                 if (dr.RowState == System.Data.DataRowState.Deleted) { continue; }
 
                 dr["TNO"] = ds.Tables["GoodsMast"].Rows[0]["TNO"];
@@ -319,16 +314,16 @@ namespace DataAccess
        public string getByBillNo(string billNo)
        {
            DataBase objDB = new DataBase();
-           string avlb;
+           string goodsMastId;
          string strSelect = " SELECT Goodsmast.GoodsmastId"
         +" FROM Goodsmast "
         +" WHERE  GoodsMast.R = 0 AND GoodsMast.T = 0 AND GoodsMast.BillNo = '" + escapeSql(billNo) + "'";
 
             using (IDbConnection cn = objDB.GetConnection())
             {
-                avlb = (string)objDB.ExecuteScalar(cn, CommandType.Text, strSelect);
+                goodsMastId = (string)objDB.ExecuteScalar(cn, CommandType.Text, strSelect);
             }
-            return avlb;
+            return goodsMastId;
        }
 
         public DataSet getVchWiseDailyTransaction(string fromDate, string toDate, string strLocation, string strSubLocation, string condiString, string orderString)
@@ -438,12 +433,12 @@ namespace DataAccess
             string strSelect = "SELECT avg(GoodsDet.Discount) as Discount " 
             + " FROM GoodsDet WHERE (Goodsdet.R = 0) AND " + strCondi;
 
-            object avlb;
+            object discount;
             using (System.Data.IDbConnection cn = objDB.GetConnection())
             {
-                avlb = objDB.ExecuteScalar(cn, CommandType.Text, strSelect);
+                discount = objDB.ExecuteScalar(cn, CommandType.Text, strSelect);
             }
-            return (avlb != null && avlb != DBNull.Value) ? decimal.Parse(avlb.ToString()) : 0;
+            return (discount != null && discount != DBNull.Value) ? decimal.Parse(discount.ToString()) : 0;
 
         }
 

@@ -281,7 +281,6 @@ namespace DataAccess
 
         private string createCondition(string tableName, string vctypeID, string goodsMastID, string acmastID, string acSubID, string itMastID)
         {
-            DataBase dataBase = new DataBase();
             string condString = tableName + ".VcTypeId ='" + escapeSql(vctypeID) + "'";
 
 

@@ -31,7 +31,7 @@ namespace DataAccess
                     tran = dbConn.BeginTransaction(IsolationLevel.ReadCommitted);
                     if (entry == EntryEnum.New)
                     {
-                        Number newNo = replanceNewNo(ds, tran, db);
+                        replanceNewNo(ds, tran, db);
                     }
 
                     if (tranValidate(ds, entry))
@@ -383,13 +383,13 @@ namespace DataAccess
         {
             DataBase dataBase = new DataBase();
             string sqlString = " SELECT Itmast.ItVatGrpId FROM Itmast  " + Settings.dbNoLockString + "  WHERE Itmast.R = 0 AND  Itmast.T = 0 AND Itmast.ItMastID = '" + escapeSql(itMastID) + "'";
-            object itemGrpId;
+            object itVatGrpId;
             using (IDbConnection dbConn = dataBase.GetConnection())
             {
 
-                itemGrpId = dataBase.ExecuteScalar(dbConn, CommandType.Text, sqlString);
+                itVatGrpId = dataBase.ExecuteScalar(dbConn, CommandType.Text, sqlString);
             }
-            return itemGrpId == null ? string.Empty : itemGrpId.ToString();
+            return itVatGrpId == null ? string.Empty : itVatGrpId.ToString();
         }
         /// <summary>
         /// 得到料品某凭证对应会计科目*

@@ -29,7 +29,7 @@ namespace DataAccess
                 using (IDbConnection conn = dataBase.GetConnection())
                 {
                     IDbTransaction tran = conn.BeginTransaction(IsolationLevel.ReadCommitted);
-                    dataBase.TrackUpdate((DataSet)ds, entry, tran, "MetaTable", "MetaTableID");
+                    dataBase.TrackUpdate(ds, entry, tran, "MetaTable", "MetaTableID");
                     dataBase.UpdateDataset(ds, entry, tran, "MetaTable", "MetaTableID");
                     tran.Commit();
                 }

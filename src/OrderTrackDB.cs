@@ -188,7 +188,6 @@ namespace DataAccess
 
         private string createCondition(string vctypeID, string orderMastID, string acmastID, string acSubID, string itMastID)
         {
-            DataBase dataBase = new DataBase();
             string strCondi = "PendingOrdListView.VcTypeId ='" + sqlEscape(vctypeID) + "'";
             
             if(orderMastID != string.Empty)

@@ -528,7 +528,6 @@ namespace DataAccess
 
 		private string createCondition(string tableName,string vctypeID,string POMastID, string acmastID,string acSubID,string itMastID)
 		{
-			DataBase dataBase = new DataBase();
 
 			string strCondi;
 

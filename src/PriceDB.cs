@@ -56,7 +56,7 @@ namespace DataAccess
                 using (IDbConnection conn = dataBase.GetConnection())
                 {
                     IDbTransaction tran = conn.BeginTransaction(IsolationLevel.ReadCommitted);
-                    dataBase.TrackUpdate((DataSet)ds, entry, tran, "RateMast", "RateMastId");
+                    dataBase.TrackUpdate(ds, entry, tran, "RateMast", "RateMastId");
                     ds.Tables["LogMast"].Rows[0]["LogDesc"] = ds.Tables["RateMast"].Rows[0]["RateMastId"];
                     dataBase.UpdateDataset(ds, entry, tran, "RateMast", "RateMastId");
                     tran.Commit();
